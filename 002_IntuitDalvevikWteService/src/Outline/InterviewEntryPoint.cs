@@ -168,7 +168,7 @@ namespace Intuit.Dalvevik.Wte.Service.Outline {
         /// </summary>
         public override void Clean() {
             base.Clean();
-            if (InterviewTopicScope == InterviewScope.kEPTS_Always) {
+            if (InterviewTopicScope == InterviewScope.kEPTS_Always || InterviewTopicScope == InterviewScope.Always) {
                 InterviewTopicScope = InterviewScope.Always;
             } else {
                 InterviewTopicScope = InterviewScope.Transitory;
