@@ -12,6 +12,7 @@ namespace Examples
             switch (args.Length > 0 ? args[0] : "")
             {
                 case "service": ServiceExample.Run(rest); break;
+                case "analytics": AnalyticsExample.Run(rest); break;
                 default:
                     Console.Error.WriteLine("usage: Examples.exe service [map.xml] | analytics [db-file]");
                     return 1;
