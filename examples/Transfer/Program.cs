@@ -27,6 +27,7 @@ namespace TransferExample
         public static int Main(string[] args)
         {
             ConfigManager.ConfigurationFile = args.Length > 0 ? args[0] : null;
+            Logger.Instance().TraceEnabled = true;
             UseCaseMediator mediator = new UseCaseMediator();
             TaxDataModelService data = new TaxDataModelService();
             Ioc.Register(mediator);
