@@ -1114,6 +1114,10 @@ namespace Intuit.Tax.Installers.Setup
                     {
                         m_msiProgressAccum = 0;
                         m_currentMsiPackage = null;
+                        if (!m_showUI)
+                        {
+                            this.installProcessFinished(sender, arg);
+                        }
                     }
                 }
             }
