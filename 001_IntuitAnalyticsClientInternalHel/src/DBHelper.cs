@@ -559,9 +559,9 @@ namespace Intuit.Analytics.Client.Internal.Helper
                 int numOfRecordsToBeDeleted = eventsCount - Config.Instance().MaxEventsStored;
                 if (numOfRecordsToBeDeleted > 0)
                 {
-                    // The count limit covers events of every status and removes the newest rows
-                    // first, so the oldest events are kept.
-                    var result = db.Table<EventTable>().OrderByDescending(a => a.CreatedTime).Take(numOfRecordsToBeDeleted);
+                    // The count limit covers events of every status and removes the oldest rows
+                    // first, so the newest events are kept.
+                    var result = db.Table<EventTable>().OrderBy(a => a.CreatedTime).Take(numOfRecordsToBeDeleted);
                     foreach (var item in result)
                     {
                         db.Delete(item);

@@ -676,9 +676,9 @@ namespace Intuit.Dalvevik.Wte.UseCase.TaxReturn.ViewModel
                              "Intuit.Dalvevik.Wte.UseCase.UseCaseEvents.Progress",
                              this,
                              new ProgressEventArgs());
-                        // This stores the full file path, not just its folder. BrowseForFile uses
-                        // this value as the dialog's InitialDirectory next time.
-                        TaxReturnUseCaseController.DefaultDirectory = file;
+                        // This stores the file's folder. BrowseForFile uses this value as the
+                        // dialog's InitialDirectory next time.
+                        TaxReturnUseCaseController.DefaultDirectory = Path.GetDirectoryName(file);
                         if (this.Is1099W2)
                         {
                             Factory.Ioc.Resolve<IInterview>().SetUserControlResultCode(1008);

@@ -1030,10 +1030,10 @@ namespace Intuit.Tax.Installers.Setup
             {
                 estrLogMessage = String.Format("Item {0} of {1} {2}: {3}", 
                                                     m_currentMsiPackage.InstallOrder, 
-                                                    (itemsToInstall() + itemsInstalled() + 1),
+                                                    (itemsToInstall() + itemsInstalled()),
                                                     m_currentMsiPackage.Name, arg.Description);
                 // The percentage sent on is the package percentage plus 100 for each earlier
-                // package. The total item count here is queue + stack + 1, with the current
+                // package. The total item count here is queue + stack, with the current
                 // package already pushed onto the stack.
                 msiProgressArgs = MsiProgressChangedEventArgs.GetStaticProgressChangedEventArgs(
                                estrLogMessage, arg.Direction, (arg.ProgressPercentage + m_msiProgressAccum),
@@ -1043,7 +1043,7 @@ namespace Intuit.Tax.Installers.Setup
                     m_uiController.installProgressChanged(sender, msiProgressArgs);
                 else
                     m_taskBarIcon.Text = String.Format("Installing TurboTax: {0}%", 
-                        msiProgressArgs.ProgressPercentage/(itemsToInstall() + itemsInstalled() + 1));
+                        msiProgressArgs.ProgressPercentage/(itemsToInstall() + itemsInstalled()));
             }
             else if (m_mode == ApplicationMode.Uninstall)
             {

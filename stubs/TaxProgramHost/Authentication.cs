@@ -1,6 +1,7 @@
 // Stands in for the tax program's file protection: a protected return holds a FILE.PASSWORD field,
 // and its password prompt (WPF).
 using System.Collections.Generic;
+using System.IO;
 using System.Windows;
 using System.Windows.Controls;
 using Intuit.Dalvevik.Wte.Service.Authentication;
@@ -23,6 +24,7 @@ namespace Intuit.Dalvevik.Wte.Service.Authentication
         public AuthenticationResultCode Authenticate(string file, AuthenticationCredentialsData credentials)
         {
             string password;
+            if (!File.Exists(file)) throw new FileNotFoundException("No such file", file);
             return TaxReturnService.ReadFields(file).TryGetValue(PasswordFieldId, out password)
                 && (credentials == null || credentials.Password != password)
                 ? AuthenticationResultCode.InvalidCredential : AuthenticationResultCode.Success;

@@ -205,10 +205,17 @@ namespace Intuit.Dalvevik.Wte.Service.Import
         /// <summary>Brings a PDF's FIELD.ID=value lines into the active return; a file that is no PDF imports nothing.</summary>
         public bool ImportPDF(string file)
         {
-            if (!File.ReadAllText(file).StartsWith("%PDF")) return false;
-            TaxReturnProject project = Ioc.Resolve<ITaxDataModelService>().ActiveTaxReturnProject;
-            foreach (KeyValuePair<string, string> field in TaxReturnService.ReadFields(file)) project.Fields[field.Key] = field.Value;
-            return true;
+            try
+            {
+                if (!File.ReadAllText(file).StartsWith("%PDF")) return false;
+                TaxReturnProject project = Ioc.Resolve<ITaxDataModelService>().ActiveTaxReturnProject;
+                foreach (KeyValuePair<string, string> field in TaxReturnService.ReadFields(file)) project.Fields[field.Key] = field.Value;
+                return true;
+            }
+            catch (Exception ex) when (ex is IOException || ex is UnauthorizedAccessException)
+            {
+                throw new ServiceOperationException("Cannot import " + file, ex);
+            }
         }
     }
 }

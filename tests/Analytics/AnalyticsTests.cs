@@ -123,7 +123,7 @@ namespace Tests.Analytics
 
         [Theory]
         [InlineData(3600, 1000, 100, "mid,new", 2)] // queued events older than the expiry go
-        [InlineData(0, 2, 100, "mid,old", 2)]       // past the count limit the newest go
+        [InlineData(0, 2, 100, "mid,new", 2)]       // past the count limit the oldest go
         [InlineData(0, 1000, 2, "mid,new", 3)]      // one upload takes the newest queued events
         public void PurgeAndUploadLimitShapeThePayload(int expireAfterSeconds, int maxEventsStored, int uploadLimit, string expected, int kept)
         {

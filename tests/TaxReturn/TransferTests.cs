@@ -118,7 +118,7 @@ namespace Tests.TaxReturn
 
             Assert.Equal("Ann", myData.ActiveTaxReturnProject["FINFOWKS.TFN"]);
             Assert.Equal(1008, myInterview.ResultCode);
-            Assert.Equal(file, TaxReturnUseCaseController.DefaultDirectory);
+            Assert.Equal(Path.GetDirectoryName(file), TaxReturnUseCaseController.DefaultDirectory);
             Assert.Equal(new[] { "Reading Your Return...", "end", "end" }, myProgress);
             Assert.Equal(new[] { "ImportPriorYearReturn{Success=True}", "PY_ ReturnUser{}" }, myMetrics);
             Assert.Same(myData.ActiveTaxReturnProject, ElectronicFilingStatus.Requests.Skip(efileRequests).Single());
