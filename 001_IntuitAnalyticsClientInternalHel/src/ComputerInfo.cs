@@ -67,14 +67,18 @@ namespace Intuit.Analytics.Client.Internal.Helper
     {
         public WindowsExperienceIndex()
         {
-            CpuScore = ComputerInfo.Number(ComputerInfo.Wmi("Win32_WinSAT", "CPUScore"));
-            MemoryScore = ComputerInfo.Number(ComputerInfo.Wmi("Win32_WinSAT", "MemoryScore"));
-            DiskScore = ComputerInfo.Number(ComputerInfo.Wmi("Win32_WinSAT", "DiskScore"));
-            GraphicsScore = ComputerInfo.Number(ComputerInfo.Wmi("Win32_WinSAT", "GraphicsScore"));
-            D3DScore = ComputerInfo.Number(ComputerInfo.Wmi("Win32_WinSAT", "D3DScore"));
-            BaseScore = ComputerInfo.Number(ComputerInfo.Wmi("Win32_WinSAT", "WinSPRLevel"));
+            // The class is looked up once; without it every score stays null.
+            if (!WmiUtilities.DoesWmiClassExist("Win32_WinSAT")) return;
+            CpuScore = Score("CPUScore");
+            MemoryScore = Score("MemoryScore");
+            DiskScore = Score("DiskScore");
+            GraphicsScore = Score("GraphicsScore");
+            D3DScore = Score("D3DScore");
+            BaseScore = Score("WinSPRLevel");
             InfoAvailable = CpuScore != null && MemoryScore != null && DiskScore != null && GraphicsScore != null && D3DScore != null && BaseScore != null;
         }
+
+        static double? Score(string field) => ComputerInfo.Number(WmiUtilities.QueryWmi("Win32_WinSAT", field));
 
         public bool InfoAvailable { get; }
         public double? CpuScore { get; }
