@@ -24,12 +24,14 @@ namespace Intuit.Analytics.Client.Internal.Helper
             // Backslashes and double quotes are escaped so the name stays inside the quoted WQL
             // string literal; null is treated as empty.
             string escapedClassName = (className ?? string.Empty).Replace("\\", "\\\\").Replace("\"", "\\\"");
-            var objectMostSearcher = new ManagementObjectSearcher("SELECT * FROM meta_class WHERE __CLASS = \"" + escapedClassName + "\"");
-            var objectMostCollection = objectMostSearcher.Get();
-            if (objectMostCollection == null) { return false; }
-            // Only a positive count means the class exists.
-            if (objectMostCollection.Count <= 0) { return false; }
-            return true;
+            using (var objectMostSearcher = new ManagementObjectSearcher("SELECT * FROM meta_class WHERE __CLASS = \"" + escapedClassName + "\""))
+            using (var objectMostCollection = objectMostSearcher.Get())
+            {
+                if (objectMostCollection == null) { return false; }
+                // Only a positive count means the class exists.
+                if (objectMostCollection.Count <= 0) { return false; }
+                return true;
+            }
         }
 
         /// <summary>
@@ -48,18 +50,22 @@ namespace Intuit.Analytics.Client.Internal.Helper
             // Class and field names go into the query unescaped, so they must be valid WQL
             // identifiers.
             var wql = new WqlObjectQuery("SELECT " + field + " FROM " + className);
-            var objectMostSearcher = new ManagementObjectSearcher(wql);
-
-            var objectMostCollection = objectMostSearcher.Get();
-            if(objectMostCollection != null && objectMostCollection.Count >= 1)
+            using (var objectMostSearcher = new ManagementObjectSearcher(wql))
+            using (var objectMostCollection = objectMostSearcher.Get())
             {
-                foreach (ManagementObject objectMostInstance in objectMostCollection)
+                if(objectMostCollection != null && objectMostCollection.Count >= 1)
                 {
-                    // Only the first instance is read; for multi-instance classes the result
-                    // depends on enumeration order.
-                    resultObj = objectMostInstance[field];
-                    break; // There should only be one entry anyway
-                 }
+                    foreach (ManagementObject objectMostInstance in objectMostCollection)
+                    {
+                        // Only the first instance is read; for multi-instance classes the result
+                        // depends on enumeration order.
+                        using (objectMostInstance)
+                        {
+                            resultObj = objectMostInstance[field];
+                        }
+                        break; // There should only be one entry anyway
+                     }
+                }
             }
             return resultObj;
         }

@@ -129,7 +129,7 @@ namespace Intuit.Tax.Installers.Setup
                         {
                             // Get publishing package relevant MSI product name: "ProdName/AnotherName.msi" would becom "ProdName/AnotherName"
                             int iProd = msiPackageVar.MsiPackagePath.LastIndexOf('\\') + 1;
-                            int extPos = msiPackageVar.MsiPackagePath.IndexOf(".msi");
+                            int extPos = msiPackageVar.MsiPackagePath.IndexOf(".msi", StringComparison.OrdinalIgnoreCase);
                             msiPackageVar.PublishingPackage = msiPackageVar.MsiPackagePath.Substring(
                                 iProd, extPos - iProd);
 
@@ -412,7 +412,7 @@ namespace Intuit.Tax.Installers.Setup
                 throw;
             }
             // The restore-checkpoint policy is reverted on both the normal and the exception path
-            // of the constructor.
+            // of the constructor; command-line mode reverts it in ExitApplication, before the kill.
             revertRestoreCheckPoint();
         }
 
@@ -466,6 +466,11 @@ namespace Intuit.Tax.Installers.Setup
 
         private void revertRestoreCheckPoint()
         {
+            // Only a run that limited the policy, and so saved its old value, puts it back.
+            if (!this.bLimitRestoredAlreadyCalled)
+            {
+                return;
+            }
             try
             {
                 Intuit.Tax.Installers.Setup.RegistryVariable protectRestoreCheckpointRootKey = new Intuit.Tax.Installers.Setup.RegistryVariable("HKLM", @"Policies\Microsoft\Windows\Installer", "LimitSystemRestoreCheckpointing", Microsoft.Win32.RegistryValueKind.DWord, Convert.ToDouble(this.sRegistryRestoreValue));
@@ -544,6 +549,11 @@ namespace Intuit.Tax.Installers.Setup
                 System.Diagnostics.Trace.WriteLine(String.Format("Current Thread Does not own the mutex: {0}", ax.Message));
             }
 
+            if (!m_showUI)
+            {
+                // The process is killed below, so the constructor never reaches its revert.
+                revertRestoreCheckPoint();
+            }
             Trace.Flush();
             Trace.Close();
             if (m_showUI)
@@ -625,7 +635,7 @@ namespace Intuit.Tax.Installers.Setup
 
                     if (installDir == null)
                     {
-                        throw new InstallerException(String.Format("No Product with GUID {0} is detected on your system", installDir));
+                        throw new InstallerException(String.Format("No Product with GUID {0} is detected on your system", productCodeVar != null ? productCodeVar.Value : null));
                     }
 
                     string currentInstallLocation = MsiHelper.GetProductInstallLocation(installDir);

@@ -30,9 +30,8 @@ namespace Intuit.Tax.Installers.Setup
         /// </summary>
         public static IEnumerable<string> FormSets
         {
-            // Reads the map without building it, so before any Try method has run this property
-            // dereferences a null field. Callers must run one lookup first so the map exists.
-            get { return eDeliveryMap.Keys; }
+            // Builds the map on first use, as the lookups do.
+            get { BuildDeliveryMap(); return eDeliveryMap.Keys; }
         }
 
         #endregion

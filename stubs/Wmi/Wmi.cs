@@ -21,26 +21,30 @@ namespace System.Management
         public WqlObjectQuery(string query) : base(query) { }
     }
 
-    public class ManagementObject
+    // Nothing native to release here: Dispose is the library's, and does nothing.
+    public class ManagementObject : IDisposable
     {
         readonly IDictionary<string, object> properties;
         internal ManagementObject(IDictionary<string, object> properties) { this.properties = properties; }
         public object this[string propertyName] => properties.TryGetValue(propertyName, out var v) ? v : null;
+        public void Dispose() { }
     }
 
-    public class ManagementObjectCollection : IEnumerable
+    public class ManagementObjectCollection : IEnumerable, IDisposable
     {
         readonly List<ManagementObject> items = new List<ManagementObject>();
         internal ManagementObjectCollection(IDictionary<string, object> instance) { if (instance != null) items.Add(new ManagementObject(instance)); }
         public int Count => items.Count;
         public IEnumerator GetEnumerator() => items.GetEnumerator();
+        public void Dispose() { }
     }
 
-    public class ManagementObjectSearcher
+    public class ManagementObjectSearcher : IDisposable
     {
         readonly ObjectQuery query;
         public ManagementObjectSearcher(string query) : this(new ObjectQuery(query)) { }
         public ManagementObjectSearcher(ObjectQuery query) { this.query = query; }
+        public void Dispose() { }
 
         public ManagementObjectCollection Get()
         {

@@ -123,6 +123,7 @@ namespace Tests.Installer
             Assert.Contains("UninstallString", File.ReadAllText(Registry(@"Microsoft\Windows\CurrentVersion\Uninstall\Tax Return 2017")));
             Assert.Contains("wcaiper", File.ReadAllText(Registry(@"Intuit\TY17\ESD")));
             Assert.Contains("name=\"S2017ZNY\"", File.ReadAllText(Registry(@"Intuit\TY17\PERPREFILL")));
+            Assert.DoesNotContain("LimitSystemRestoreCheckpointing", File.ReadAllText(Registry(@"Policies\Microsoft\Windows\Installer")));
 
             Run("/s", "/c", Config);
             Assert.Contains("product is currently installed", LiteLog);

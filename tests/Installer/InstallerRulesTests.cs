@@ -151,5 +151,25 @@ namespace Tests.Installer
                 Assert.Equal(thisYearsFsid, back);
             }
         }
+
+        [Fact]
+        public void eStoreMapping_FormSets_BeforeAnyLookup()
+        {
+            // A new domain, where no lookup has built the map yet.
+            AppDomain domain = AppDomain.CreateDomain("FormSets", null, AppDomain.CurrentDomain.SetupInformation);
+            try
+            {
+                domain.DoCallBack(ReadFormSets);
+            }
+            finally
+            {
+                AppDomain.Unload(domain);
+            }
+        }
+
+        private static void ReadFormSets()
+        {
+            Assert.Contains("S2017ZCA", eStoreMapping.FormSets);
+        }
     }
 }

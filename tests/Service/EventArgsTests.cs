@@ -57,6 +57,8 @@ namespace Tests.Service
             report.SpouseLastName = "Lee";
             Assert.Equal(" Lee", report.SpouseFullName());
             Assert.True(report.HasSpouseName());
+            report.SpouseFirstName = null;
+            Assert.True(report.HasSpouseName());
             report.SpouseLastName = "";
             Assert.False(report.HasSpouseName());
             report.Phone = "";

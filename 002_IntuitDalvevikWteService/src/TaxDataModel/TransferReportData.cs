@@ -236,20 +236,15 @@ namespace Intuit.Dalvevik.Wte.Service.TaxDataModel
         /// <returns>return true is there is some spouse name</returns>
         public bool HasSpouseName()
         {
-            // Both names must be non-null before either length is read. A spouse with only one of
-            // the two names set counts as having no name, because a null in either field returns
-            // false here.
-            if (SpouseFirstName == null || SpouseLastName == null)
+            // With both names null there is no spouse name.
+            if (SpouseFirstName == null && SpouseLastName == null)
             {
-                // This also covers the case where one name is present and the other is null. For
-                // example, first "Ann" with a null last name still returns false.
                 return false;
             }
 
-            // Both names are known to be non-null at this point. The spouse name is missing only
-            // when both are empty strings, so an empty first name with last name "Lee" still
-            // returns true.
-            if (SpouseFirstName.Length == 0 && SpouseLastName.Length == 0)
+            // A null name counts as an empty one. The spouse name is missing only when both are
+            // null or empty, so a null or empty first name with last name "Lee" returns true.
+            if (string.IsNullOrEmpty(SpouseFirstName) && string.IsNullOrEmpty(SpouseLastName))
             {
                 return false;
             }
