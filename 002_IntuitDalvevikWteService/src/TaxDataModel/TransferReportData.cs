@@ -236,12 +236,6 @@ namespace Intuit.Dalvevik.Wte.Service.TaxDataModel
         /// <returns>return true is there is some spouse name</returns>
         public bool HasSpouseName()
         {
-            // With both names null there is no spouse name.
-            if (SpouseFirstName == null && SpouseLastName == null)
-            {
-                return false;
-            }
-
             // A null name counts as an empty one. The spouse name is missing only when both are
             // null or empty, so a null or empty first name with last name "Lee" returns true.
             if (string.IsNullOrEmpty(SpouseFirstName) && string.IsNullOrEmpty(SpouseLastName))
