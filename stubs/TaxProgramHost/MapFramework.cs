@@ -117,7 +117,7 @@ namespace Intuit.Dalvevik.Map.ViewModel
 
 namespace Intuit.Dalvevik.Map.Model
 {
-    /// <summary>A metrics event by name with its details (002's MetricsEventArgs).</summary>
+    /// <summary>A metrics event by name with its details (the service's MetricsEventArgs).</summary>
     public class MetricsAggregatorEventArgs : MetricsEventArgs
     {
         public MetricsAggregatorEventArgs(string eventName, Dictionary<string, string> data)

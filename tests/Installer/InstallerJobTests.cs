@@ -32,7 +32,7 @@ namespace Tests.Installer
             get
             {
                 string dir = AppDomain.CurrentDomain.BaseDirectory;
-                while (!Directory.Exists(Path.Combine(dir, "005_IntuitTaxInstallersSetup", "setup")))
+                while (!Directory.Exists(Path.Combine(dir, "Intuit.Tax.Installers.Setup", "setup")))
                     dir = Path.GetDirectoryName(dir);
                 return dir;
             }
@@ -41,7 +41,7 @@ namespace Tests.Installer
         internal static void CopySetup(string target)
         {
             Directory.CreateDirectory(target);
-            foreach (string file in Directory.GetFiles(Path.Combine(Root, "005_IntuitTaxInstallersSetup", "setup")))
+            foreach (string file in Directory.GetFiles(Path.Combine(Root, "Intuit.Tax.Installers.Setup", "setup")))
                 File.Copy(file, Path.Combine(target, Path.GetFileName(file)));
         }
 
