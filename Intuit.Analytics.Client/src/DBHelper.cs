@@ -542,10 +542,10 @@ namespace Intuit.Analytics.Client.Internal.Helper
                 // applies.
                 if (expireTimeInSeconds > 0)
                 {
-                    DateTime unixDateTime = DateTime.UtcNow.AddSeconds(-expireTimeInSeconds);
+                    DateTime expiryCutoff = DateTime.UtcNow.AddSeconds(-expireTimeInSeconds);
                     // Only queued events expire by age; events marked with an HTTP status stay
                     // until the count limit removes them.
-                    var result = db.Table<EventTable>().Where(a => a.CreatedTime < unixDateTime && a.Status.Equals(EventStatus.QUEUED));
+                    var result = db.Table<EventTable>().Where(a => a.CreatedTime < expiryCutoff && a.Status.Equals(EventStatus.QUEUED));
                     foreach (var item in result)
                     {
                         db.Delete(item);

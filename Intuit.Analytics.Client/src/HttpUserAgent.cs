@@ -32,10 +32,10 @@ namespace Intuit.Analytics.Client.Internal.Helper
         private static string GenerateUserAgentText()
         {
             Assembly currentAssembly = Assembly.GetExecutingAssembly();
-            AssemblyName assemblyInAssemblyName = currentAssembly.GetName();
+            AssemblyName assemblyName = currentAssembly.GetName();
             Process mainProcess = Process.GetCurrentProcess();
 
-            string productNameWithoutSpaces = Regex.Replace(assemblyInAssemblyName.Name, @"\s+", "");
+            string productNameWithoutSpaces = Regex.Replace(assemblyName.Name, @"\s+", "");
             // Whitespace is removed so each product token keeps the name/version form, with single
             // spaces only between tokens.
             string mainModuleWithoutSpaces = Regex.Replace(mainProcess.MainModule.ModuleName, @"\s+", "");

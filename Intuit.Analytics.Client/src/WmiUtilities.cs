@@ -24,12 +24,12 @@ namespace Intuit.Analytics.Client.Internal.Helper
             // Backslashes and double quotes are escaped so the name stays inside the quoted WQL
             // string literal; null is treated as empty.
             string escapedClassName = (className ?? string.Empty).Replace("\\", "\\\\").Replace("\"", "\\\"");
-            using (var objectMostSearcher = new ManagementObjectSearcher("SELECT * FROM meta_class WHERE __CLASS = \"" + escapedClassName + "\""))
-            using (var objectMostCollection = objectMostSearcher.Get())
+            using (var searcher = new ManagementObjectSearcher("SELECT * FROM meta_class WHERE __CLASS = \"" + escapedClassName + "\""))
+            using (var collection = searcher.Get())
             {
-                if (objectMostCollection == null) { return false; }
+                if (collection == null) { return false; }
                 // Only a positive count means the class exists.
-                if (objectMostCollection.Count <= 0) { return false; }
+                if (collection.Count <= 0) { return false; }
                 return true;
             }
         }
@@ -50,18 +50,18 @@ namespace Intuit.Analytics.Client.Internal.Helper
             // Class and field names go into the query unescaped, so they must be valid WQL
             // identifiers.
             var wql = new WqlObjectQuery("SELECT " + field + " FROM " + className);
-            using (var objectMostSearcher = new ManagementObjectSearcher(wql))
-            using (var objectMostCollection = objectMostSearcher.Get())
+            using (var searcher = new ManagementObjectSearcher(wql))
+            using (var collection = searcher.Get())
             {
-                if(objectMostCollection != null && objectMostCollection.Count >= 1)
+                if(collection != null && collection.Count >= 1)
                 {
-                    foreach (ManagementObject objectMostInstance in objectMostCollection)
+                    foreach (ManagementObject managementObject in collection)
                     {
                         // Only the first instance is read; for multi-instance classes the result
                         // depends on enumeration order.
-                        using (objectMostInstance)
+                        using (managementObject)
                         {
-                            resultObj = objectMostInstance[field];
+                            resultObj = managementObject[field];
                         }
                         break; // There should only be one entry anyway
                      }
@@ -75,11 +75,11 @@ namespace Intuit.Analytics.Client.Internal.Helper
         /// </summary>
         /// <param name="className">The name of the WMI class to search (Examples: Win32_OperatingSystem and WinSAT)</param>
         /// <returns>returns a strig of the WMI query result if the query succeeds, returns null if the query fails</returns>
-        public static string QueryWmiText(string domain, string field)
+        public static string QueryWmiText(string className, string field)
         {
             // The cast throws InvalidCastException when the WMI property is not a string; null
             // passes through as null.
-            return (string)QueryWmi(domain, field);
+            return (string)QueryWmi(className, field);
         }
     }
 }
