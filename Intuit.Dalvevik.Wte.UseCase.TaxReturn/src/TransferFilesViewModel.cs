@@ -17,6 +17,7 @@ using Intuit.Dalvevik.Wte.Service.Help;
 using Intuit.Dalvevik.Wte.Service.Import;
 using Intuit.Dalvevik.Wte.Service.Interview;
 using Intuit.Dalvevik.Wte.Service.IRSSchema;
+using Intuit.Dalvevik.Wte.Service.Reporter;
 using Intuit.Dalvevik.Wte.Service.TaxDataModel;
 using Intuit.Dalvevik.Wte.UseCase.TaxReturn.WPF.Personal;
 using System;
@@ -536,8 +537,7 @@ namespace Intuit.Dalvevik.Wte.UseCase.TaxReturn.ViewModel
             if (result != null && dc.FileName.Length > 0 && ((DialogResult)result == DialogResult.OK))
             {
                 // Open document 
-                string filename = dc.FileName;
-                return filename;
+                return dc.FileName;
             }
             // No file selected; open up old view.
             return "";
@@ -771,14 +771,14 @@ namespace Intuit.Dalvevik.Wte.UseCase.TaxReturn.ViewModel
                 data["Success"] = isTransfered ? "True" : "False";
 
                 this.UseCaseMeditor.EventMediator.Publish(
-                    "Intuit.Dalvevik.Map.MetricsEvent",
+                    MetricsEventContext.MetricsEvent,
                     this,
                     new MetricsAggregatorEventArgs(
                         "ImportPriorYearReturn",
                         data));
                 // If the transfer was successful, log even for Data Returning.
                 if ((isTransfered) && 
-                    (fileExtension == string.Format(".tax{0}", "2016")))
+                    (fileExtension == string.Format(".tax{0}", LY4Digit)))
                 {
                     if (ApplicationUtils.IdentifyCustomerType() == CustomerType.NewCustomer)
                     {
@@ -787,7 +787,7 @@ namespace Intuit.Dalvevik.Wte.UseCase.TaxReturn.ViewModel
                         Dictionary<string, string> dataids = new Dictionary<string, string>();
 
                         this.UseCaseMeditor.EventMediator.Publish(
-                            "Intuit.Dalvevik.Map.MetricsEvent",
+                            MetricsEventContext.MetricsEvent,
                             this,
                             new MetricsAggregatorEventArgs(
                                 "PY_ ReturnUser",
@@ -806,7 +806,7 @@ namespace Intuit.Dalvevik.Wte.UseCase.TaxReturn.ViewModel
         {
             // Case-sensitive. For "C:\r\Smith.tax2016" the extension is ".tax2016" and this is
             // true.
-            bool isPY = (Path.GetExtension(path) == string.Format(".tax{0}", "2016"));
+            bool isPY = (Path.GetExtension(path) == string.Format(".tax{0}", LY4Digit));
             
             if (Is1040 && isPY)
             {
@@ -898,10 +898,10 @@ namespace Intuit.Dalvevik.Wte.UseCase.TaxReturn.ViewModel
                     // Takes the text before the first dot of the last path segment. For
                     // "C:\r\Smith.2016.tax2016" this gives "Smith", compared case-insensitively
                     // with DisplayName.
-                    string[] dnm1 = trmFilename.Split('\\');
-                    string tempfilename = dnm1.Last();
-                    string[] dnm2 = tempfilename.Split('.');
-                    string filename = dnm2.First();
+                    string[] pathSegments = trmFilename.Split('\\');
+                    string tempfilename = pathSegments.Last();
+                    string[] nameParts = tempfilename.Split('.');
+                    string filename = nameParts.First();
                     foreach (ReturnInfo tfinfo in ReturnInfo)
                     {
                         if (tfinfo.DisplayName != null && tfinfo.DisplayName.ToLower().Equals(filename.ToLower()))
