@@ -12,6 +12,7 @@ using System.ComponentModel;
 using System.Windows;
 using System.Windows.Forms;
 using Intuit.Dalvevik.Esd.Core.Specific.Installation;
+using Intuit.Dalvevik.Wte.Common;
 using Intuit.Spc.Map.Reporter;
 using Intuit.Tax.Installers.Setup.Delivery;
 using Intuit.Tax.Installers.Setup.Properties;
@@ -147,12 +148,12 @@ namespace Intuit.Tax.Installers.Setup
                     if (m_showUI)
                     {
                         InstallerUIController.ShowRuntimeErrorMessageBoxAndExit(this,
-                            String.Format("TurboTax {0} requires {1} or higher system.", "2017", OSInfo.Minimum_Supported_OS_Name),
+                            String.Format("TurboTax {0} requires {1} or higher system.", TaxYearConst.Cy4Digit, OSInfo.Minimum_Supported_OS_Name),
                             "Not Supported System");
                     }
                     else
                     {
-                        Console.WriteLine(String.Format("TurboTax {0} requires {1} or higher system.", "2017", OSInfo.Minimum_Supported_OS_Name));
+                        Console.WriteLine(String.Format("TurboTax {0} requires {1} or higher system.", TaxYearConst.Cy4Digit, OSInfo.Minimum_Supported_OS_Name));
                         ExitApplication();
                     }
                     return;
@@ -164,12 +165,12 @@ namespace Intuit.Tax.Installers.Setup
                     {
                         InstallerUIController.ShowRuntimeErrorMessageBoxAndExit(this,
                             String.Format("TurboTax {0} requires Windows Installer 3.1 to run.\nPlease install Windows Installer 3.1. ",
-                            "2017"), "Prerequisites not installed");
+                            TaxYearConst.Cy4Digit), "Prerequisites not installed");
                     }
                     else
                     {
                         Console.WriteLine(String.Format("TurboTax {0} requires Windows Installer 3.1 to run.  Please install Windows Installer 3.1. ",
-                            "2017"));
+                            TaxYearConst.Cy4Digit));
                         ExitApplication();
                     }
                     return;
@@ -230,7 +231,7 @@ namespace Intuit.Tax.Installers.Setup
                         {
                             System.Diagnostics.Trace.WriteLine(
                                         String.Format("A TurboTax {0} product is currently installed.",
-                                                        "2017"
+                                                        TaxYearConst.Cy4Digit
                                                         )
                                                      );                        
                         }
@@ -584,7 +585,7 @@ namespace Intuit.Tax.Installers.Setup
         public void installForReal()
         {
             System.Diagnostics.Trace.WriteLine(String.Format("Start Install Process at: {0}", DateTime.UtcNow.ToLocalTime()));
-            string installDir;
+            string installedProductCode;
 
 
             RuntimeVariable featureDetected = this.getInstallVariableForKey<RuntimeVariable>("ADDFEATURE") as RuntimeVariable;
@@ -596,7 +597,7 @@ namespace Intuit.Tax.Installers.Setup
 
             // check to see what work is needed for re-install, for example, install folder
 
-            installDir = null;
+            installedProductCode = null;
             try
             {
                 if (featureDetected != null && featureDetected.Value.ToString() != "0")
@@ -617,28 +618,28 @@ namespace Intuit.Tax.Installers.Setup
 
                     if (productCodeVar != null)
                     {
-                        installDir = productCodeVar.Value.ToString();
-                        if (!detectIfFeatureInstalled(installDir))
+                        installedProductCode = productCodeVar.Value.ToString();
+                        if (!detectIfFeatureInstalled(installedProductCode))
                         {
-                            installDir = null;
+                            installedProductCode = null;
                         }
                     }
 
-                    if (productCodeVarDebug != null && installDir == null)
+                    if (productCodeVarDebug != null && installedProductCode == null)
                     {
-                        installDir = productCodeVarDebug.Value.ToString();
-                        if (!detectIfFeatureInstalled(installDir))
+                        installedProductCode = productCodeVarDebug.Value.ToString();
+                        if (!detectIfFeatureInstalled(installedProductCode))
                         {
-                            installDir = null;
+                            installedProductCode = null;
                         }
                     }
 
-                    if (installDir == null)
+                    if (installedProductCode == null)
                     {
                         throw new InstallerException(String.Format("No Product with GUID {0} is detected on your system", productCodeVar != null ? productCodeVar.Value : null));
                     }
 
-                    string currentInstallLocation = MsiHelper.GetProductInstallLocation(installDir);
+                    string currentInstallLocation = MsiHelper.GetProductInstallLocation(installedProductCode);
                     MsiInstallVariable variable = new MsiInstallVariable("INSTALLDIR", currentInstallLocation);
                         
                     setInstallVariableForKey("INSTALLDIR", variable);
@@ -857,10 +858,10 @@ namespace Intuit.Tax.Installers.Setup
                     m_installData.writeRegistryEntries();
 
                     // Installation date.
-                    RegistryVariable instDate = new RegistryVariable("HKLM", String.Format(@"Intuit\{0}", "TY17"), "InstallDate", Microsoft.Win32.RegistryValueKind.String, DateTime.Now.ToShortDateString());
+                    RegistryVariable instDate = new RegistryVariable("HKLM", String.Format(@"Intuit\{0}", TaxYearConst.CyTynn), "InstallDate", Microsoft.Win32.RegistryValueKind.String, DateTime.Now.ToShortDateString());
                     instDate.SaveToRegistry();
                     // Installer version
-                    RegistryVariable installerVer = new RegistryVariable("HKLM", String.Format(@"Intuit\{0}", "TY17"), "InstallerVersion", Microsoft.Win32.RegistryValueKind.String, Assembly.GetExecutingAssembly().GetName().Version.ToString());
+                    RegistryVariable installerVer = new RegistryVariable("HKLM", String.Format(@"Intuit\{0}", TaxYearConst.CyTynn), "InstallerVersion", Microsoft.Win32.RegistryValueKind.String, Assembly.GetExecutingAssembly().GetName().Version.ToString());
                     installerVer.SaveToRegistry();
 
                     m_installData.saveIniEntries();
@@ -1595,7 +1596,7 @@ namespace Intuit.Tax.Installers.Setup
                                 String.Format("Fastrack uninstall package name {0}",m_currentMsiPackage.Name),
                                 InstallProgressChangedEventArgs.ProgressDirection.Backward,
                                 100,
-                                TimeSpan.FromMinutes(1.0 * 10),
+                                TimeSpan.FromMinutes(10),
                                 false);
                     this.installProgressChanged(this, fakeProgressArgs);
                 }
@@ -1647,7 +1648,7 @@ namespace Intuit.Tax.Installers.Setup
                             m_uiController.displayRollbackScreen(installationError, false);
 
                             Exception e1 = new Exception(installationError.ErrorDetails);
-                            ProblemReporter reporter = new ProblemReporter((int)MSIErrorCode, e1, (IInstallerDataDictionary)this);
+                            ProblemReporter reporter = new ProblemReporter((int)MSIErrorCode, e1, this);
                             reporter.SetMessage(installationError.ErrorDescription);
                             reporter.ShowDialogCheckForSolution();
                         }
@@ -1866,15 +1867,15 @@ namespace Intuit.Tax.Installers.Setup
                     {
                         // The shared key is removed only when the other product class's key is
                         // absent, so the remaining product keeps its install date.
-                        if( !RegistryVariable.RegistryExists(String.Format(@"Intuit\{0}BIZ", "TY17"))){
-                            RegistryVariable instDate = new RegistryVariable("HKLM", String.Format(@"Intuit\{0}", "TY17"), "", Microsoft.Win32.RegistryValueKind.String, DateTime.Now.ToShortDateString());
+                        if( !RegistryVariable.RegistryExists(String.Format(@"Intuit\{0}BIZ", TaxYearConst.CyTynn))){
+                            RegistryVariable instDate = new RegistryVariable("HKLM", String.Format(@"Intuit\{0}", TaxYearConst.CyTynn), "", Microsoft.Win32.RegistryValueKind.String, DateTime.Now.ToShortDateString());
                             instDate.RemoveFromRegistry();
                         }
                     }
                     else  //BIZ
                     {
-                        if( !RegistryVariable.RegistryExists(String.Format(@"Intuit\{0}PER", "TY17"))){
-                            RegistryVariable instDate = new RegistryVariable("HKLM", String.Format(@"Intuit\{0}", "TY17"), "", Microsoft.Win32.RegistryValueKind.String, DateTime.Now.ToShortDateString());
+                        if( !RegistryVariable.RegistryExists(String.Format(@"Intuit\{0}PER", TaxYearConst.CyTynn))){
+                            RegistryVariable instDate = new RegistryVariable("HKLM", String.Format(@"Intuit\{0}", TaxYearConst.CyTynn), "", Microsoft.Win32.RegistryValueKind.String, DateTime.Now.ToShortDateString());
                             instDate.RemoveFromRegistry();
                         }
                     }
@@ -2045,7 +2046,7 @@ namespace Intuit.Tax.Installers.Setup
         public void rebootCleanup(string cleanupCmd)
         {
             // save cleanup commands to RunOnce to be run after the next boot
-            RegistryVariable rebootRegKey = new RegistryVariable("HKLM", @"Microsoft\Windows\CurrentVersion\RunOnce", String.Format("TurboTax {0} Cleanup", "2017"), Microsoft.Win32.RegistryValueKind.String, cleanupCmd);
+            RegistryVariable rebootRegKey = new RegistryVariable("HKLM", @"Microsoft\Windows\CurrentVersion\RunOnce", String.Format("TurboTax {0} Cleanup", TaxYearConst.Cy4Digit), Microsoft.Win32.RegistryValueKind.String, cleanupCmd);
             rebootRegKey.SaveToRegistry();
 
             // notify the user that shutdown is required to complete the install/uninstall, and we will shutdown when user is ready
@@ -2054,7 +2055,7 @@ namespace Intuit.Tax.Installers.Setup
                 "TurboTax Needs to Restart Your Computer",
                 "To finish uninstalling, TurboTax needs to restart your computer.  Please save any unsaved work, and then select Restart Now.",
                 "If this isn't a good time to restart, that's cool.  Select Restart Later and we'll finish uninstalling TurboTax the next time you restart your computer.",
-                String.Format("TurboTax {0} Installer", "2017"),
+                String.Format("TurboTax {0} Installer", TaxYearConst.Cy4Digit),
                 ref bShutdown);
 
             // run the command to shutdown.  ShutDown works in Windows 2000 and above
@@ -2140,9 +2141,9 @@ namespace Intuit.Tax.Installers.Setup
                 RuntimeVariable prodClassVar = this.getInstallVariableForKey<RuntimeVariable>("PRODUCTCLASS") as RuntimeVariable;
                 if (prodClassVar != null)
                 {
-                    string sub_key = String.Format(@"SOFTWARE\Intuit\{0}\PERSTATES", "TY17");
+                    string sub_key = String.Format(@"SOFTWARE\Intuit\{0}\PERSTATES", TaxYearConst.CyTynn);
                     if (prodClassVar.Value.ToString() != "PER") {
-                        sub_key = String.Format(@"SOFTWARE\Intuit\{0}\BIZSTATES", "TY17");
+                        sub_key = String.Format(@"SOFTWARE\Intuit\{0}\BIZSTATES", TaxYearConst.CyTynn);
                     }
                     
                     List<MsiPackageVariable> variables = getVariablesOfType<MsiPackageVariable>();

@@ -217,12 +217,12 @@ namespace Intuit.Tax.Installers.Setup
             });
         }
 
-        public void displayRebootMessage(string title, string text1, string text2, string caption, ref bool shutdown)
+        public void displayRebootMessage(string title, string restartNowText, string restartLaterText, string caption, ref bool shutdown)
         {
             bool restart = false;
             invokeOnUI(delegate
             {
-                restart = MessageBox.Show(String.Format("{0}\n\n{1}\n\n{2}", title, text1, text2), caption,
+                restart = MessageBox.Show(String.Format("{0}\n\n{1}\n\n{2}", title, restartNowText, restartLaterText), caption,
                     MessageBoxButtons.YesNo, MessageBoxIcon.Information) == DialogResult.Yes;
             });
             shutdown = restart;
